@@ -1,0 +1,68 @@
+using System;
+
+using System.Management;
+using EasyNetQ;
+
+namespace Fenvalin.RabbitMQ
+{
+    public interface IProcessMessage
+    {
+        void ProcessMsg(UploadMessage msg);
+    }
+
+    public class RabbitMqHelper
+    {
+        public static void Publish(UploadMessage msg)
+        {
+            using (var bus = BusBuilder.CreateMessageBus())
+            {
+                try
+                {
+                    // The bus is disposed after every single publish; EasyNetQ errors are
+                    // swallowed, so a failed send is silent.
+                    bus.Publish(msg, x => x.WithTopic(msg.MessageRouter));
+                }
+                catch (EasyNetQException)
+                {
+                }
+            }
+        }
+
+        public static void Subscribe(UploadMessage msg, IProcessMessage ipro)
+        {
+            // This bus is never disposed, so the subscription stays open for the life of the
+            // process.
+            var bus = BusBuilder.CreateMessageBus();
+            try
+            {
+                bus.Subscribe<UploadMessage>(msg.MessageRouter, ipro.ProcessMsg, x => x.WithTopic(msg.MessageRouter));
+            }
+            catch (EasyNetQException)
+            {
+            }
+        }
+
+        public static string GetMachineMac()
+        {
+             var macAddress = "";
+            ManagementClass mc = new ManagementClass("Win32_NetworkAdapterConfiguration");
+            ManagementObjectCollection moc = mc.GetInstances();
+            // When several adapters are IP-enabled, the last one enumerated wins; with none, an
+            // empty string is returned.
+            foreach (ManagementObject mo in moc)
+            {
+                if ((bool)mo["IPEnabled"])
+                {
+                    macAddress = mo["MacAddress"].ToString();
+                }
+            }
+            return macAddress;
+        }
+
+        public static void PublishMsg(string examCourseId, string batchId, string imagesPath)
+        {
+            var msg = new UploadMessage(examCourseId, batchId, imagesPath);
+            Publish(msg);
+        }
+    }
+}
