@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using EasyNetQ;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Fenvalin.RabbitMQ
 {
@@ -13,8 +14,8 @@ namespace Fenvalin.RabbitMQ
         /// Creates an EasyNetQ message bus from the RabbitMQHost and
         /// RabbitMQHostPort application settings
         /// </summary>
-        /// <returns>An IBus instance</returns>
-        public static IBus CreateMessageBus()
+        /// <returns>A provider holding the IBus; disposing it closes the connection</returns>
+        public static ServiceProvider CreateMessageBus()
         {
             // Both settings are required; a missing or non-numeric port makes int.Parse throw
             // before any connection is attempted.
@@ -32,7 +33,9 @@ namespace Fenvalin.RabbitMQ
             }
 
             // The caller owns the returned bus and must dispose it to close the connection.
-            return RabbitHutch.CreateBus(connectionString);
+            var services = new ServiceCollection();
+            services.AddEasyNetQ(connectionString);
+            return services.BuildServiceProvider();
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 
 using System.Management;
 using EasyNetQ;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Fenvalin.RabbitMQ
 {
@@ -14,17 +15,19 @@ namespace Fenvalin.RabbitMQ
     {
         public static void Publish(UploadMessage msg)
         {
-            using (var bus = BusBuilder.CreateMessageBus())
+            var bus = BusBuilder.CreateMessageBus();
+            try
             {
-                try
-                {
-                    // The bus is disposed after every single publish; EasyNetQ errors are
-                    // swallowed, so a failed send is silent.
-                    bus.Publish(msg, x => x.WithTopic(msg.MessageRouter));
-                }
-                catch (EasyNetQException)
-                {
-                }
+                // The bus is disposed after every single publish; EasyNetQ errors are
+                // swallowed, so a failed send is silent.
+                bus.GetRequiredService<IBus>().PubSub.PublishAsync(msg, x => x.WithTopic(msg.MessageRouter)).GetAwaiter().GetResult();
+            }
+            catch (EasyNetQException)
+            {
+            }
+            finally
+            {
+                bus.DisposeAsync().AsTask().GetAwaiter().GetResult();
             }
         }
 
@@ -35,7 +38,7 @@ namespace Fenvalin.RabbitMQ
             var bus = BusBuilder.CreateMessageBus();
             try
             {
-                bus.Subscribe<UploadMessage>(msg.MessageRouter, ipro.ProcessMsg, x => x.WithTopic(msg.MessageRouter));
+                bus.GetRequiredService<IBus>().PubSub.SubscribeAsync<UploadMessage>(msg.MessageRouter, ipro.ProcessMsg, x => x.WithTopic(msg.MessageRouter)).GetAwaiter().GetResult();
             }
             catch (EasyNetQException)
             {

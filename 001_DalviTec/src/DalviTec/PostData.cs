@@ -1,4 +1,3 @@
-using AutoUpdaterDotNET;
 using DalviTec.Domain;
 using DalviTec.Models;
 using Emgu.CV;
