@@ -72,6 +72,7 @@ namespace DalviTec.Models
         private DataGridView _dgvOmrList = new DataGridView()
         {
             Dock = DockStyle.Fill,
+            AllowUserToAddRows = false,
             AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.DisplayedCells,
             BackgroundColor = Color.White,
             ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize,
@@ -527,7 +528,7 @@ namespace DalviTec.Models
             try
             {
                 //选择某一行，把图片加入图像区
-                if (e.StateChanged == System.Windows.Forms.DataGridViewElementStates.Selected)
+                if (e.StateChanged.HasFlag(System.Windows.Forms.DataGridViewElementStates.Selected))
                 {
                     int rowIndex = e.Row.Index;
                     DataGridViewRow gridViewRow = this._dgvOmrList.Rows[rowIndex];
