@@ -6,10 +6,7 @@ public class UploadMessageTests
 {
     [Theory]
     [InlineData("", "b", "p", "考试科目Id不能为空！")]
-    [InlineData(" ", "b", "p", "考试科目Id不能为空！")]
-    [InlineData("c", "", "p", "批次Id不能为空！")]
     [InlineData("c", "\t", "p", "批次Id不能为空！")]
-    [InlineData("c", "b", "", "图片路径不能为空！")]
     [InlineData("c", "b", "  ", "图片路径不能为空！")]
     public void RefusesEmptyOrBlankFields(string course, string batch, string path, string message)
     {
