@@ -78,7 +78,6 @@ namespace DalviTec.Forms
                 MessageBox.Show("框名称不能为空！");
                 return;
             }
-            string oldName = mFrame.FrameName;
             mFrame.FrameName = txtFrameName.Text.Trim();
             try
             {
@@ -98,8 +97,6 @@ namespace DalviTec.Forms
             {
                 MessageBox.Show(ex.Message);
             }
-            // 保存失败时恢复原名，界面上的框名与服务端保持一致
-            mFrame.FrameName = oldName;
         }
     }
 }

@@ -17,7 +17,6 @@ namespace DalviTec.Forms
 
         private System.ComponentModel.IContainer components;
         private Panel panel1;
-        private Label lblInfo;
         internal OmrDrawRectangle omrDrawRectangle1;
 
         public frmTestOMR()
@@ -38,7 +37,6 @@ namespace DalviTec.Forms
         {
             this.components = new System.ComponentModel.Container();
             this.panel1 = new Panel();
-            this.lblInfo = new Label();
             this.omrDrawRectangle1 = new OmrDrawRectangle(this.components);
             this.panel1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.omrDrawRectangle1)).BeginInit();
@@ -55,17 +53,10 @@ namespace DalviTec.Forms
             this.omrDrawRectangle1.Location = new Point(0, 0);
             this.omrDrawRectangle1.SizeMode = PictureBoxSizeMode.AutoSize;
             // 
-            // lblInfo
-            // 
-            this.lblInfo.Dock = DockStyle.Bottom;
-            this.lblInfo.Size = new Size(784, 24);
-            this.lblInfo.TextAlign = ContentAlignment.MiddleLeft;
-            // 
             // frmTestOMR
             // 
             this.ClientSize = new Size(784, 561);
             this.Controls.Add(this.panel1);
-            this.Controls.Add(this.lblInfo);
             this.StartPosition = FormStartPosition.CenterParent;
             this.Load += new EventHandler(this.frmTestOMR_Load);
             ((System.ComponentModel.ISupportInitialize)(this.omrDrawRectangle1)).EndInit();
@@ -97,7 +88,6 @@ namespace DalviTec.Forms
                     omrDrawRectangle1.lsTempRect.Add(new Rectangle(x, y, size.Width, size.Height));
                 });
             });
-            lblInfo.Text = "识别到 " + omrDrawRectangle1.lsTempRect.Count + " 个框";
             // OnPaint 只在 SelectRect 非空时画 lsTempRect，所以选中整张切图；
             // strGUID 置空，OnPaint 查字典时不会因 null 键出错，也不会拖动选区。
             omrDrawRectangle1.strGUID = "";
