@@ -13,13 +13,8 @@ namespace DalviTec.Tests
     {
         public static void Login()
         {
-            if (string.IsNullOrEmpty(AppSetingFun.GetAppConfig("access_token")))
-                Assert(Program.Login() == null);
-        }
-
-        static void Assert(bool ok)
-        {
-            if (!ok) throw new InvalidOperationException("login failed");
+            if (Program.Login() != null)
+                throw new InvalidOperationException("login failed");
         }
 
         /// <summary>

@@ -50,7 +50,6 @@ namespace CutImage
         {
             container.Add(this);
             InitializeComponent();
-            this.SetStyle(ControlStyles.Selectable, true);
             cms.ItemClicked += CmsSelectedItem;
         }
 

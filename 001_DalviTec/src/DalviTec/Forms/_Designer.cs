@@ -308,7 +308,7 @@ namespace DalviTec.Forms
             // drawRectangle1
             // 
             this.drawRectangle1.CurrentSelectedFrameID = null;
-            this.drawRectangle1.IsNewDraw = false;
+            this.drawRectangle1.IsNewDraw = true;
             this.drawRectangle1.IsSycnMove = true;
             this.drawRectangle1.Location = new System.Drawing.Point(0, 0);
             this.drawRectangle1.Name = "drawRectangle1";

@@ -526,6 +526,7 @@ namespace DalviTec.Forms
             {
                 drawRectangle1.IsSycnMove = false;
                 lblSyncModel.Text = "选项同步移动模式取消";
+                drawRectangle1.RefreshRect();
             }
 
             // Keys values combine by bitwise OR, so these four combinations equal Control plus Up,
@@ -644,6 +645,7 @@ namespace DalviTec.Forms
             {
                 drawRectangle1.IsSycnMove = true;
                 lblSyncModel.Text = "";
+                drawRectangle1.RefreshRect();
             }
         }
 

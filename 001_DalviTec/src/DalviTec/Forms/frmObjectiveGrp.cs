@@ -116,20 +116,8 @@ namespace DalviTec.Forms
         /// </summary>
         public void InitQuestions()
         {
-            int maxSerialNo = 0;
-            try
-            {
-                List<tbObjectiveQuestions> lsExist = TplInfo.GetObjectiveQuestionsByExamCourseId(ExamCourseId);
-                if (lsExist != null && lsExist.Count > 0)
-                {
-                    maxSerialNo = lsExist.Max(n => n.SerialNo);
-                }
-            }
-            catch (Exception ex)
-            {
-                // 读不到已有题目时序号从 1 开始，保存时由服务端决定是否接受
-                LogHelper.ErrorLog("读取客观题失败", ex);
-            }
+            List<tbObjectiveQuestions> lsExist = TplInfo.GetObjectiveQuestionsByExamCourseId(ExamCourseId);
+            int maxSerialNo = lsExist.Count > 0 ? lsExist.Max(n => n.SerialNo) : 0;
             for (int i = 1, j = Math.Max(1, qustCnt); i <= j; i++)
             {
                 tbObjectiveQuestions model = new tbObjectiveQuestions();
@@ -138,9 +126,9 @@ namespace DalviTec.Forms
                 model.QuestionsName = model.SerialNo.ToString();
                 model.OptionCount = colCnt;
                 model.IsVertical = 0;
-                model.ExamCourseId = _Frame != null ? _Frame.ExamCourseId : ExamCourseId;
-                model.FrameId = _Frame != null ? _Frame.FrameID : null;
-                model.PageNo = _Frame != null ? _Frame.PageNo : 0;
+                model.ExamCourseId = _Frame.ExamCourseId;
+                model.FrameId = _Frame.FrameID;
+                model.PageNo = _Frame.PageNo;
                 list.Add(model);
             }
             // 实例被重复使用，list 也可能被整体替换，所以每次都重新绑定；
