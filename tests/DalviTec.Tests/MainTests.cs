@@ -69,7 +69,9 @@ namespace DalviTec.Tests
                 main.Show();
                 DrawRectangle dr = (DrawRectangle)main.tabMain.TabPages[0].Controls[0].Controls[0];
                 Dictionary<int, Type> types = new Dictionary<int, Type> { [4] = typeof(frmTestOMR), [5] = typeof(frmObjective), [6] = typeof(frmFrameEdit), [7] = typeof(frmChooseDo) };
-                foreach (tbFrame frame in dr.lsFrame.Where(f => f.FrameID.StartsWith("FRM_") && !f.FrameID.StartsWith("FRM_T")))
+                List<tbFrame> seeded = dr.lsFrame.FindAll(f => !f.FrameID.StartsWith("FRM_T_"));
+                Assert.Equal(new[] { 4, 5, 6, 7 }, seeded.Select(f => f.FrameType).Distinct().OrderBy(t => t));
+                foreach (tbFrame frame in seeded)
                 {
                     MouseEventArgs at = new MouseEventArgs(MouseButtons.Left, 1, frame.X + frame.Width / 2, frame.Y + frame.Height / 2, 0);
                     Ui.Call(dr, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, at.X, at.Y, 0));

@@ -18,7 +18,7 @@ namespace DalviTec.Tests
     /// </summary>
     public class ObjectiveTests : IDisposable
     {
-        const string Course = "EC2026MATH01", Id = "FRM_T_OBJ";
+        const string Course = ServerTests.Course, Id = "FRM_T_OBJ";
         // Rows 1-5 and 6-10 of the template's objective block (4 bubbles each), in frame coordinates.
         static readonly Rectangle Left = Rectangle.FromLTRB(55, 4, 265, 212), Right = Rectangle.FromLTRB(350, 4, 560, 212);
         readonly List<Form> forms = new List<Form>();
@@ -42,11 +42,9 @@ namespace DalviTec.Tests
             HttpClientJson.SendByHttpClienttoApi("api/tpl/ClearObjectiveQuestions?frameId=" + Id);
         }
 
-        static tbTplInfo Template() => TxtToJson.GetModel<tbTplInfo>(TxtToJson.GetModel<retMsg>(HttpClientJson.SendByHttpClienttoApi("api/tpl/GetTempleByExamCourseId?examCourseId=" + Course)).Result.ToString());
-
         static List<T> L<T>(object json) => TxtToJson.GetListModel<T>(json.ToString());
 
-        static tbFrame ServerFrame() => L<tbFrame>(Template().FrameBase).Single(f => f.FrameID == Id);
+        static tbFrame ServerFrame() => L<tbFrame>(ServerTests.Template().FrameBase).Single(f => f.FrameID == Id);
 
         static tbFrameSetting Setting() => TxtToJson.GetModel<tbFrameSetting>(ServerFrame().Setting.ToString());
 
@@ -56,7 +54,7 @@ namespace DalviTec.Tests
         frmObjective Open()
         {
             tbFrame frame = ServerFrame();
-            tbTplImg page = L<tbTplImg>(Template().TmplImgePath).Single(p => p.PageNo == "1");
+            tbTplImg page = L<tbTplImg>(ServerTests.Template().TmplImgePath).Single(p => p.PageNo == "1");
             using (Stream s = HttpClientJson.GetImageByHttpClienttoApi($"api/tpl/GetTmplImg?id={page.PathId}&pageNo=1"))
             using (Bitmap bmp = new Bitmap(s))
             {
