@@ -15,7 +15,6 @@ namespace DalviTec
     {
         public HttpStatusCode StatusCode { get; set; }
         public byte[] ResultByte { get; set; }
-        public string Html { get; set; }
     }
 
     /// <summary>
@@ -42,10 +41,6 @@ namespace DalviTec
                 response.GetResponseStream().CopyTo(ms);
                 result.StatusCode = response.StatusCode;
                 result.ResultByte = ms.ToArray();
-                if (item.ResultType == ResultType.String)
-                {
-                    result.Html = (item.Encoding ?? Encoding.UTF8).GetString(result.ResultByte);
-                }
             }
             return result;
         }
