@@ -25,6 +25,8 @@ namespace DalviTec.Tests
         public ServerTests()
         {
             Ui.Login();
+            // at least one objective question, so the scan grid has an answer column
+            TplInfo.CreateOrReplaceObjectiveQuestions(new List<tbObjectiveQuestions> { new tbObjectiveQuestions { QuestionsID = "SCANQ1", QuestionsName = "S1", ExamCourseId = Course, FrameId = "FRM_T_SCAN" } });
         }
 
         internal static tbTplInfo Template()
@@ -97,7 +99,6 @@ namespace DalviTec.Tests
         [Fact]
         public void ScanPaperLoadsTheCourse()
         {
-            TplInfo.CreateOrReplaceObjectiveQuestions(new List<tbObjectiveQuestions> { new tbObjectiveQuestions { QuestionsID = "SCANQ1", QuestionsName = "S1", ExamCourseId = Course, FrameId = "FRM_T_SCAN" } });
             List<tbObjectiveQuestions> questions = TplInfo.GetObjectiveQuestionsByExamCourseId(Course);
             ScanPaper sp = new ScanPaper(Course.ToLower(), new Container());
 
@@ -124,7 +125,6 @@ namespace DalviTec.Tests
             form.Show();
             int answers = sp.DgvOmrList.Columns.Count - 2;
             List<OmrResultEntity> Omr(string first) => Enumerable.Range(0, answers).Select(i => new OmrResultEntity { Omr = i == 0 ? first : "A" }).ToList();
-            if (answers == 0) return;
             sp.AddDgvRecResult("20260001", Omr("#"), "P1");
             sp.AddDgvRecResult("20260002", Omr("B"), "P2");
             sp.AddDgvRecResult("20260002", Omr("C"), "P2");

@@ -61,7 +61,7 @@ namespace DalviTec.Forms
         {
             try
             {
-                List<tbObjectiveQuestions> list = TplInfo.GetObjectiveQuestionsByExamCourseId(ExamCourseId) ?? new List<tbObjectiveQuestions>();
+                List<tbObjectiveQuestions> list = TplInfo.GetObjectiveQuestionsByExamCourseId(ExamCourseId);
                 dgvList.DataSource = list.Where(n => n.FrameId == mFrame.FrameID).OrderBy(n => n.SerialNo).ToList();
             }
             catch (Exception ex)
