@@ -167,6 +167,8 @@ namespace DalviTec.Tests
             Assert.Empty(Questions());
             Assert.Empty(dr.lsSelectRect);
             Assert.Empty(L<tbOption>(Setting().lsOption));
+            // No wait notice is left open.
+            Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return !Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "WaitForm"); }, 5000));
         }
 
         [Fact]
@@ -248,6 +250,8 @@ namespace DalviTec.Tests
             Assert.Equal(new[] { "保存成功，是否关闭？" }, Ui.Modal(() => Handler(frm, "button1_Click"), DialogResult.Yes));
             Assert.False(frm.Visible);
             Assert.Equal(before[dr.lsObjectiveGrp[0].grpID].X + 1, L<tbObjectiveGrp>(Setting().lsObjectiveGrp)[0].X);
+            // No wait notice is left open.
+            Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return !Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "WaitForm"); }, 5000));
         }
     }
 }

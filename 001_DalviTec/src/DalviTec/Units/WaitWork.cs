@@ -16,7 +16,7 @@ namespace DalviTec.Units
             BackgroundWorker worker = new BackgroundWorker { WorkerSupportsCancellation = true };
             Form frm = new WaitForm { FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.CenterScreen, Size = new Size(260, 60), ShowInTaskbar = false, TopMost = true };
             frm.Paint += (sender, e) => TextRenderer.DrawText(e.Graphics, text, frm.Font, frm.ClientRectangle, frm.ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
-            // 后台线程只等 CancelAsync；它结束（IsBusy 变为 false）后小窗由本线程的计时器关掉
+            // 后台线程只等 CancelAsync；它结束（IsBusy 变为 false）后小窗由本线程的计时器 Dispose（有模态框开着时 Mono 的 Close 关不掉小窗）
             worker.DoWork += (sender, e) =>
             {
                 while (!worker.CancellationPending)
@@ -31,7 +31,7 @@ namespace DalviTec.Units
                 if (!worker.IsBusy)
                 {
                     timer.Dispose();
-                    frm.Close();
+                    frm.Dispose();
                 }
             };
             timer.Start();
