@@ -85,10 +85,6 @@ namespace DalviTec.Forms
                 if (ret.Msg.Equals("success"))
                 {
                     this.DialogResult = DialogResult.OK;
-                    if (!this.Modal)
-                    {
-                        this.Close();
-                    }
                     return;
                 }
                 MessageBox.Show(ret.Msg);

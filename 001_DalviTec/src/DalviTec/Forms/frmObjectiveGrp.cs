@@ -22,15 +22,10 @@ namespace DalviTec.Forms
         public int colCnt;
         public Dictionary<string, tbObjectiveQuestions> dicObjectiveQuestions = new Dictionary<string, tbObjectiveQuestions>();
 
-        private List<tbObjectiveQuestions> _list = new List<tbObjectiveQuestions>();
         /// <summary>
-        /// 对话框中显示的题目行，永不为 null
+        /// 对话框中显示的题目行
         /// </summary>
-        public List<tbObjectiveQuestions> list
-        {
-            get { return _list; }
-            set { _list = value ?? new List<tbObjectiveQuestions>(); }
-        }
+        public List<tbObjectiveQuestions> list = new List<tbObjectiveQuestions>();
 
         internal DataGridView dgvList;
         private BindingSource bsList = new BindingSource();
@@ -131,8 +126,7 @@ namespace DalviTec.Forms
                 model.PageNo = _Frame.PageNo;
                 list.Add(model);
             }
-            // 实例被重复使用，list 也可能被整体替换，所以每次都重新绑定；
-            // 先解除表格绑定，否则新行数少于上次的当前行时 Mono 会越界
+            // 实例被重复使用，所以每次都重新绑定；先解除表格绑定，否则新行数少于上次的当前行时 Mono 会越界
             dgvList.DataSource = null;
             bsList.DataSource = list.Select(n => new QuestionRow(n)).ToList();
             dgvList.DataSource = bsList;
@@ -160,19 +154,11 @@ namespace DalviTec.Forms
             dicObjectiveQuestions = dic;
             bSaved = true;
             this.DialogResult = DialogResult.Yes;
-            if (!this.Modal)
-            {
-                this.Close();
-            }
         }
 
         private void btnCancel_Click(object sender, EventArgs e)
         {
             this.DialogResult = DialogResult.No;
-            if (!this.Modal)
-            {
-                this.Close();
-            }
         }
 
         private void frmObjectiveGrp_VisibleChanged(object sender, EventArgs e)

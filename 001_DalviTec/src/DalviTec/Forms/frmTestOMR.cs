@@ -69,18 +69,9 @@ namespace DalviTec.Forms
             this.Text = _Frame.FrameName;
             omrDrawRectangle1.Image = image;
             omrDrawRectangle1.lsTempRect.Clear();
-            if (image == null)
-            {
-                return;
-            }
             Size size;
             List<int> lsX, lsY;
-            Bitmap bmp = image as Bitmap ?? new Bitmap(image);
-            CutImageUnits.PicHelper.FindBundingBoxByOpenCV(bmp, out size, out lsX, out lsY);
-            if (!ReferenceEquals(bmp, image))
-            {
-                bmp.Dispose();
-            }
+            CutImageUnits.PicHelper.FindBundingBoxByOpenCV((Bitmap)image, out size, out lsX, out lsY);
             lsY.ForEach(y =>
             {
                 lsX.ForEach(x =>
