@@ -18,12 +18,9 @@ namespace Fenvalin.RabbitMQ
             var bus = BusBuilder.CreateMessageBus();
             try
             {
-                // The bus is disposed after every single publish; EasyNetQ errors are
-                // swallowed, so a failed send is silent.
+                // The bus is disposed after every single publish; a failed send throws to the
+                // caller.
                 bus.GetRequiredService<IBus>().PubSub.PublishAsync(msg, x => x.WithTopic(msg.MessageRouter)).GetAwaiter().GetResult();
-            }
-            catch (EasyNetQException)
-            {
             }
             finally
             {
@@ -33,30 +30,35 @@ namespace Fenvalin.RabbitMQ
 
         public static void Subscribe(UploadMessage msg, IProcessMessage ipro)
         {
-            // This bus is never disposed, so the subscription stays open for the life of the
-            // process.
+            // This bus is not disposed once subscribed, so the subscription stays open for the
+            // life of the process; a failed subscribe disposes it and throws to the caller.
             var bus = BusBuilder.CreateMessageBus();
             try
             {
                 bus.GetRequiredService<IBus>().PubSub.SubscribeAsync<UploadMessage>(msg.MessageRouter, ipro.ProcessMsg, x => x.WithTopic(msg.MessageRouter)).GetAwaiter().GetResult();
             }
-            catch (EasyNetQException)
+            catch
             {
+                bus.DisposeAsync().AsTask().GetAwaiter().GetResult();
+                throw;
             }
         }
 
         public static string GetMachineMac()
         {
              var macAddress = "";
-            ManagementClass mc = new ManagementClass("Win32_NetworkAdapterConfiguration");
-            ManagementObjectCollection moc = mc.GetInstances();
-            // When several adapters are IP-enabled, the last one enumerated wins; with none, an
-            // empty string is returned.
-            foreach (ManagementObject mo in moc)
+            using (ManagementClass mc = new ManagementClass("Win32_NetworkAdapterConfiguration"))
+            using (ManagementObjectCollection moc = mc.GetInstances())
             {
-                if ((bool)mo["IPEnabled"])
+                // When several adapters are IP-enabled, the last one enumerated wins; with none, an
+                // empty string is returned.
+                foreach (ManagementObject mo in moc)
                 {
-                    macAddress = mo["MacAddress"].ToString();
+                    if ((bool)mo["IPEnabled"])
+                    {
+                        macAddress = mo["MacAddress"].ToString();
+                    }
+                    mo.Dispose();
                 }
             }
             return macAddress;

@@ -40,6 +40,10 @@ namespace DalviTec.Tests
                 Assert.Equal(new[] { 17, 67, 117, 167 }, xs);
                 Assert.Equal(new[] { 12, 52, 92 }, ys);
                 Assert.Equal(new Size(36, 26), size);
+
+                PicHelper.FindBundingBoxByOpenCVMissExam(bmp, out size, out xs, out ys);
+                Assert.Equal(new[] { 17, 67, 117, 167 }, xs);
+                Assert.Equal(new[] { 12, 52, 92 }, ys);
             }
         }
 
@@ -60,6 +64,18 @@ namespace DalviTec.Tests
                 Assert.Equal(new Size(200, 150), thumb.Size);
                 Assert.True(thumb.GetPixel(100, 10).G > 200);
                 Assert.True(thumb.GetPixel(100, 75).G < 60);
+            }
+            // A tall picture is scaled down to the height too, here to 37x150 in the middle.
+            using (Bitmap bmp = new Bitmap(100, 400))
+            {
+                using (Graphics g = Graphics.FromImage(bmp)) g.Clear(Color.Red);
+                bmp.Save(src, ImageFormat.Png);
+            }
+            Assert.True(ImageImp.GetPicThumbnail(src, dst, 150, 200, 90));
+            using (Bitmap thumb = new Bitmap(dst))
+            {
+                Assert.True(thumb.GetPixel(100, 75).G < 60);
+                Assert.True(thumb.GetPixel(70, 75).G > 200);
             }
         }
 

@@ -71,6 +71,51 @@ namespace DalviTec.Tests
             dr.MoveRegion(Keys.Down);
             Assert.Equal(101, dr.dicObjectiveGrp["G1"].Y);
             Assert.Equal(110, dr.lsSelectRect["O12"].Y);
+
+            // A vertical question's options give the question its X and their columns their Y.
+            dr.dicObjectQuts["Q3"].IsVertical = 1;
+            dr.selectRect("G2");
+            dr.MoveRegion(Keys.Right);
+            Assert.Equal((44, 15), (dr.dicObjectQuts["Q3"].X, dr.dicCols["C4"].Y));
+        }
+
+        [Fact]
+        public void AtHalfZoomDragsAndArrowKeysMoveInImagePixels()
+        {
+            DrawRectangle dr = Layout();
+            dr.initZoom = 0.5;
+            dr.selectRect("O11");
+            // O11 (110,110,30,20) shows at (55,55,15,10); a 5-pixel drag there is 10 image pixels.
+            Ui.Call(dr, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 62, 60, 0));
+            Ui.Call(dr, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 62, 60, 0));
+            Ui.Call(dr, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 67, 60, 0));
+            Ui.Call(dr, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 67, 60, 0));
+            Assert.Equal(new Rectangle(120, 110, 30, 20), dr.lsSelectRect["O11"]);
+            Assert.Equal(new Point(170, 110), dr.lsSelectRect["O12"].Location);
+            Assert.Equal(new Point(173, 152), dr.lsSelectRect["O22"].Location);
+
+            dr.MoveRegion(Keys.Right);
+            Assert.Equal(new Rectangle(121, 110, 30, 20), dr.SelectRect);
+            Assert.Equal(dr.SelectRect, dr.lsSelectRect["O11"]);
+            // An arrow key the control gets itself moves the stored region too.
+            Ui.Call(dr, "OnPreviewKeyDown", new PreviewKeyDownEventArgs(Keys.Down));
+            Assert.Equal(new Rectangle(121, 111, 30, 20), dr.lsSelectRect["O11"]);
+            Assert.Equal(dr.SelectRect, dr.lsSelectRect["O11"]);
+        }
+
+        [Fact]
+        public void OmrContextMenuSelectsTheFramePicked()
+        {
+            OmrDrawRectangle omr = new OmrDrawRectangle(new Container()) { Size = new Size(300, 300) };
+            omr.lsFrame = new List<tbFrame> { new tbFrame { FrameID = "F1", FrameName = "框一" } };
+            omr.lsSelectRect["F1"] = new Rectangle(10, 10, 100, 100);
+            Ui.Call(omr, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 50, 50, 0));
+            ContextMenuStrip cms = Ui.Field<ContextMenuStrip>(omr, "cms");
+            Assert.Equal("框一", cms.Items[0].Text);
+            Ui.Call(omr, "CmsSelectedItem", cms, new ToolStripItemClickedEventArgs(cms.Items[0]));
+            cms.Close();
+            Assert.Equal("F1", omr.strGUID);
+            Assert.Equal(new Rectangle(10, 10, 100, 100), omr.SelectRect);
         }
 
         [Fact]

@@ -79,7 +79,14 @@ namespace DalviTec.Tests
                     Ui.Call(dr, "OnMouseUp", at);
                     Ui.Call(dr, "OnMouseDown", at);
                     Form shown = null;
-                    Ui.Modal(() => Ui.Call(dr, "OnDoubleClick", EventArgs.Empty), f => { shown = shown ?? f; f.DialogResult = DialogResult.Cancel; });
+                    Size size = Size.Empty;
+                    Ui.Modal(() => Ui.Call(dr, "OnDoubleClick", EventArgs.Empty), f =>
+                    {
+                        if (shown == null && frame.FrameType != 6)
+                            size = Ui.Field<Image>(f, "image").Size;
+                        shown = shown ?? f;
+                        f.DialogResult = DialogResult.Cancel;
+                    });
                     Ui.Call(dr, "OnMouseUp", at);
                     Assert.IsType(types[frame.FrameType], shown);
                     if (frame.FrameType == 6)
@@ -88,7 +95,7 @@ namespace DalviTec.Tests
                         continue;
                     }
                     Assert.Equal(frame.FrameID, Ui.Field<tbFrame>(shown, "_Frame").FrameID);
-                    Assert.Equal(new Size(frame.Width, frame.Height), Ui.Field<Image>(shown, "image").Size);
+                    Assert.Equal(new Size(frame.Width, frame.Height), size);
                 }
             }
         }

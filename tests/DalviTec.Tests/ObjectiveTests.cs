@@ -157,6 +157,19 @@ namespace DalviTec.Tests
             Assert.Equal(new[] { "未选中组！" }, Ui.Modal(() => Handler(frm, "button2_Click"), DialogResult.Yes));
 
             Click(dr, Gap(dr));
+            // With the server out of reach the error is shown and the group stays.
+            string svr = AppSetingFun.GetAppConfig("svrPath");
+            AppSetingFun.UpdateAppConfig("svrPath", "http://127.0.0.1:1");
+            try
+            {
+                Assert.Equal(2, Ui.Modal(() => Handler(frm, "button2_Click"), DialogResult.Yes).Count);
+            }
+            finally
+            {
+                AppSetingFun.UpdateAppConfig("svrPath", svr);
+            }
+            Assert.Equal(2, dr.lsObjectiveGrp.Count);
+
             Ui.Modal(() => Handler(frm, "button2_Click"), DialogResult.Yes);
             SameQuestions(dr);
             Assert.Equal(new[] { "组2" }, dr.lsObjectiveGrp.Select(g => g.grpName));

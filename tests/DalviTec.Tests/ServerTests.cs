@@ -64,6 +64,16 @@ namespace DalviTec.Tests
             Assert.Contains("模板制作", TxtToJson.GetModel<retMsg>(UserImp.GetModuleTreeByUserIdV1(token)).Result.ToString());
             retMsg denied = TxtToJson.GetModel<retMsg>(HttpClientJson.SendByHttpClienttoApi("api/Act/GetUserOwnedRoles", new UserToken { access_token = "bad" }, null));
             Assert.Equal(-1, denied.RetCode);
+
+            // Calls from several threads at once each go with their own token.
+            int wrong = 0;
+            System.Threading.Tasks.Parallel.For(0, 20, i =>
+            {
+                string ret = HttpClientJson.SendByHttpClienttoApi("api/Act/GetUserOwnedRoles", i % 2 == 0 ? token : new UserToken { access_token = "bad" }, null);
+                if (!ret.StartsWith("{") || (TxtToJson.GetModel<retMsg>(ret).RetCode == 0) != (i % 2 == 0))
+                    System.Threading.Interlocked.Increment(ref wrong);
+            });
+            Assert.Equal(0, wrong);
         }
 
         [Fact]
@@ -139,10 +149,10 @@ namespace DalviTec.Tests
 
             string scan = Png(50, 40);
             sp.LsScanPageItem["PG1"] = new tbScanPageItem { PageId = "PG1", PaperId = "P1", ImageName = scan, PageNo = 1 };
-            sp.FindAndSelectedDgvRecOmrRow("NONE");
-            Assert.True(sp.DgvOmrList.Rows[0].Selected);
-            Assert.Equal(1754, sp.LsPictureBox["1"].Image.Height);
             sp.DgvOmrList.ClearSelection();
+            sp.FindAndSelectedDgvRecOmrRow("NONE");
+            Assert.Empty(sp.DgvOmrList.SelectedRows);
+            Assert.Equal(1754, sp.LsPictureBox["1"].Image.Height);
             sp.FindAndSelectedDgvRecOmrRow("P1");
             Assert.True(sp.DgvOmrList.Rows[1].Selected);
             Assert.Equal(new Size(50, 40), sp.LsPictureBox["1"].Image.Size);

@@ -18,6 +18,9 @@ namespace DalviTec.Tests
             string[] names = { "file10", "file2", "a1b", "file1", "a1" };
             Array.Sort(names, new MyDateSorter());
             Assert.Equal(new[] { "a1", "a1b", "file1", "file2", "file10" }, names);
+            string[] stamps = { "scan20261214070000", "scan20261214065959" };
+            Array.Sort(stamps, new MyDateSorter());
+            Assert.Equal("scan20261214065959", stamps[0]);
             Assert.Equal(0, new MyDateSorter().Compare("x", 3));
         }
 

@@ -49,6 +49,7 @@ namespace CutImage
         public DrawRectangle(IContainer container)
         {
             container.Add(this);
+            container.Add(cms);
             InitializeComponent();
             cms.ItemClicked += CmsSelectedItem;
         }
@@ -78,6 +79,10 @@ namespace CutImage
                 {
                     CalCulateSizeGripRect();
                     Invalidate();
+                }
+                else
+                {
+                    SizeGripRectList.Clear();
                 }
             }
         }
@@ -430,7 +435,10 @@ namespace CutImage
             Int32 y = rect.Y - size.Height - 1;
             Rectangle textBounds = new Rectangle(x, y, size.Width, size.Height);
 
-            g.FillRectangle(new SolidBrush(Color.FromArgb(160, Color.Red)), textBounds);
+            using (SolidBrush brush = new SolidBrush(Color.FromArgb(160, Color.Red)))
+            {
+                g.FillRectangle(brush, textBounds);
+            }
             TextRenderer.DrawText(g, info, TextFontAnser, textBounds, Color.White);
         }
 
@@ -560,11 +568,11 @@ namespace CutImage
                 return;
             }
 
-            // The offsets are worked out against the old image-space SelectRect before it is
+            // The offsets are worked out in image pixels against the old SelectRect before it is
             // replaced; ChangeOptionImageRect uses them to shift the options of the same group
             // that lie to the right of or below it.
-            Int32 moveX = bounds.X - _selectRect.X;
-            Int32 moveY = bounds.Y - _selectRect.Y;
+            Int32 moveX = (int)(bounds.X / initZoom) - _selectRect.X;
+            Int32 moveY = (int)(bounds.Y / initZoom) - _selectRect.Y;
 
             _mouseDownPoint = point;
             _selectImageBounds = bounds;
@@ -606,8 +614,9 @@ namespace CutImage
             Int32 rx = bounds.Right;
             Int32 ty = bounds.Top;
             Int32 by = bounds.Bottom;
-            bounds.X = point.X;
-            bounds.Y = point.Y;
+            // point is in image pixels; bounds holds screen pixels.
+            bounds.X = (int)(point.X * initZoom);
+            bounds.Y = (int)(point.Y * initZoom);
             if (bounds.X + bounds.Width > this.Width)
             {
                 return;
@@ -628,22 +637,19 @@ namespace CutImage
                 return;
             }
 
-            Int32 moveX = bounds.X - _selectRect.X;
-            Int32 moveY = bounds.Y - _selectRect.Y;
+            Int32 moveX = point.X - _selectRect.X;
+            Int32 moveY = point.Y - _selectRect.Y;
 
-            _mouseDownPoint = point;
+            _mouseDownPoint = bounds.Location;
             _selectImageBounds = bounds;
 
             // The entry is looked up by the old value before SelectRect changes, and then
             // rewritten at the new location under the same key.
             string key = RectHelper.getKey(lsSelectRect, SelectRect);
 
-            SelectRect = RectHelper.ImageBoundsToRect(bounds);
             Rectangle temp = SelectRect;
-            temp.X = (int)(SelectRect.X / initZoom);
-            temp.Y = (int)(SelectRect.Y / initZoom);
-            temp.Width = (int)(SelectRect.Width / initZoom);
-            temp.Height = (int)(SelectRect.Height / initZoom);
+            temp.X = point.X;
+            temp.Y = point.Y;
             SelectRect = temp;
 
             if (dicOption.ContainsKey(_strGUID) && IsSycnMove)
@@ -889,7 +895,7 @@ namespace CutImage
                 if (item.Key.Equals(strUID))
                 {
                     this.SelectRect = item.Value;
-                    this._selectImageBounds = item.Value;
+                    this._selectImageBounds = new Rectangle((int)(item.Value.X * initZoom), (int)(item.Value.Y * initZoom), (int)(item.Value.Width * initZoom), (int)(item.Value.Height * initZoom));
                     _strGUID = item.Key;
                     Invalidate();
                 }
@@ -916,10 +922,18 @@ namespace CutImage
                     dicOption[items.Key].Y = items.Value.Y - dicObjectiveGrp[dicOption[items.Key].grpID].Y;
                     dicOption[items.Key].Width = items.Value.Width;
                     dicOption[items.Key].Height = items.Value.Height;
-                    // The column always takes X and the question always takes Y here, whatever
-                    // IsVertical is, unlike ChangeOptionImageRect.
-                    dicCols[dicOption[items.Key].colID].X = items.Value.X - dicObjectiveGrp[dicOption[items.Key].grpID].X;
-                    dicObjectQuts[dicOption[items.Key].QuestionsID].Y = items.Value.Y - dicObjectiveGrp[dicOption[items.Key].grpID].Y;
+                    // As in ChangeOptionImageRect, a horizontal question's column takes X and the
+                    // question takes Y; a vertical question swaps the roles.
+                    if (dicObjectQuts[dicOption[items.Key].QuestionsID].IsVertical.Equals(0))
+                    {
+                        dicCols[dicOption[items.Key].colID].X = items.Value.X - dicObjectiveGrp[dicOption[items.Key].grpID].X;
+                        dicObjectQuts[dicOption[items.Key].QuestionsID].Y = items.Value.Y - dicObjectiveGrp[dicOption[items.Key].grpID].Y;
+                    }
+                    else
+                    {
+                        dicObjectQuts[dicOption[items.Key].QuestionsID].X = items.Value.X - dicObjectiveGrp[dicOption[items.Key].grpID].X;
+                        dicCols[dicOption[items.Key].colID].Y = items.Value.Y - dicObjectiveGrp[dicOption[items.Key].grpID].Y;
+                    }
                 }
             }
         }
@@ -1083,8 +1097,10 @@ namespace CutImage
                         itemTemp.Width = (int)(item.Width * initZoom);
                         itemTemp.Height = (int)(item.Height * initZoom);
 
-                        Pen lipen = new Pen(Color.DarkRed, 2);
-                        g.DrawRectangle(lipen, itemTemp);
+                        using (Pen lipen = new Pen(Color.DarkRed, 2))
+                        {
+                            g.DrawRectangle(lipen, itemTemp);
+                        }
                     }
 
                     foreach (var item in lsTempLine.Values)
@@ -1092,8 +1108,10 @@ namespace CutImage
                         Point p0 = new Point((int)(item.p0.X * initZoom), (int)(item.p0.Y * initZoom));
                         Point p1 = new Point((int)(item.p1.X * initZoom), (int)(item.p1.Y * initZoom));
 
-                        Pen lipen = new Pen(Color.DarkRed, 2);
-                        g.DrawLine(lipen, p0, p1);
+                        using (Pen lipen = new Pen(Color.DarkRed, 2))
+                        {
+                            g.DrawLine(lipen, p0, p1);
+                        }
                     }
 
                     #endregion
@@ -1114,8 +1132,10 @@ namespace CutImage
                     rect.Height = (int)(item.Value.Height * initZoom);
 
 
-                    Pen pen = new Pen(Color.LimeGreen, 2);
-                    pe.Graphics.DrawRectangle(pen, rect);
+                    using (Pen pen = new Pen(Color.LimeGreen, 2))
+                    {
+                        pe.Graphics.DrawRectangle(pen, rect);
+                    }
 
                     if (this.lsToDictionary.ContainsKey(item.Key))
                     {
@@ -1162,10 +1182,10 @@ namespace CutImage
                         // index when the same option appears twice.
                         strOption = optionSort[qus.Options.IndexOf(opt)];
                         Size size = TextRenderer.MeasureText(strOption, TextFontAnser);
-                        // Letters are centred horizontally in the option box; the Y uses half of
-                        // (height + text height), and DrawImageAnserInfo then draws above that
+                        // Letters are centred horizontally in the zoomed option box; the Y uses half
+                        // of (height + text height), and DrawImageAnserInfo then draws above that
                         // point.
-                        rect = new Rectangle(grp.X + opt.X + (opt.Width - size.Width) / 2, grp.Y + opt.Y + (opt.Height + size.Height) / 2, opt.Width, opt.Height);
+                        rect = new Rectangle((int)((grp.X + opt.X) * initZoom) + ((int)(opt.Width * initZoom) - size.Width) / 2, (int)((grp.Y + opt.Y) * initZoom) + ((int)(opt.Height * initZoom) + size.Height) / 2, opt.Width, opt.Height);
                         DrawImageAnserInfo(g, rect, strOption);
                     }
                 }
@@ -1190,8 +1210,8 @@ namespace CutImage
         }
 
         /// <summary>
-        /// Arrow keys move _selectRect by one image pixel without touching the stored rectangles or
-        /// model data; MoveRegion is the path that keeps them in step.
+        /// Arrow keys move the selection by one image pixel through MoveRegion, which keeps the
+        /// grips, stored rectangles and model data in step.
         /// </summary>
         protected override void OnPreviewKeyDown(PreviewKeyDownEventArgs e)
         {
@@ -1201,16 +1221,16 @@ namespace CutImage
                 switch (e.KeyCode)
                 {
                     case Keys.Up:
-                        _selectRect.Location = new Point(SelectRect.X, SelectRect.Y - 1);
+                        MoveRegion(e.KeyCode);
                         break;
                     case Keys.Down:
-                        _selectRect.Location = new Point(SelectRect.X, SelectRect.Y + 1);
+                        MoveRegion(e.KeyCode);
                         break;
                     case Keys.Left:
-                        _selectRect.Location = new Point(SelectRect.X - 1, SelectRect.Y);
+                        MoveRegion(e.KeyCode);
                         break;
                     case Keys.Right:
-                        _selectRect.Location = new Point(SelectRect.X + 1, SelectRect.Y);
+                        MoveRegion(e.KeyCode);
                         break;
                     default:
 
@@ -1452,6 +1472,8 @@ namespace CutImage
                                 bmp.Dispose();
                                 omr.image = image;
                                 omr.ShowDialog();
+                                omr.Dispose();
+                                image.Dispose();
                                 break;
                             }
                         case 5:
@@ -1463,6 +1485,8 @@ namespace CutImage
                                 bmp.Dispose();
                                 omr.image = image;
                                 omr.ShowDialog();
+                                omr.Dispose();
+                                image.Dispose();
                                 break;
                             }
                         case 6:
@@ -1470,6 +1494,7 @@ namespace CutImage
                                 frmFrameEdit omr = new frmFrameEdit();
                                 omr.mFrame = lsToDictionary[_strGUID];
                                 omr.ShowDialog();
+                                omr.Dispose();
                                 break;
                             }
                         case 7:
@@ -1481,6 +1506,8 @@ namespace CutImage
                                 bmp.Dispose();
                                 omr.image = image;
                                 omr.ShowDialog();
+                                omr.Dispose();
+                                image.Dispose();
                                 break;
                             }
                         default:
@@ -1522,6 +1549,7 @@ namespace CutImage
                         // bitmap is made.
                         if (_selectRect.Width.Equals(0) || _selectRect.Height.Equals(0))
                         {
+                            bmp.Dispose();
                             return;
                         }
 
@@ -1536,6 +1564,7 @@ namespace CutImage
                         {
                             CutImageUnits.PicHelper.FindBundingBoxByOpenCV(image, out _size, out _lsX, out _lsY);
                         }
+                        image.Dispose();
                         lsY.ForEach(y =>
                         {
                             lsX.ForEach(x =>

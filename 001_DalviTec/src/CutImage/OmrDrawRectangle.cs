@@ -49,12 +49,16 @@ namespace CutImage
             set
             {
                 _selectRect = value;
-                // An empty value neither recomputes the grips nor repaints, so SizeGripRectList
-                // keeps the previous squares and the caller must call Invalidate itself.
+                // An empty value clears the grips but does not repaint, so the caller must call
+                // Invalidate itself.
                 if (!_selectRect.IsEmpty) // 选取不为空时计算其8个矩阵大小
                 {
                     CalCulateSizeGripRect();
                     this.Invalidate();
+                }
+                else
+                {
+                    SizeGripRectList.Clear();
                 }
             }
             get { return _selectRect; }
@@ -300,6 +304,7 @@ namespace CutImage
             // The container then owns the control and disposes it with its own Dispose. A null
             // container throws here.
             container.Add(this);
+            container.Add(cms);
             InitializeComponent();
             cms.ItemClicked += new ToolStripItemClickedEventHandler(CmsSelectedItem);
         }
@@ -446,7 +451,7 @@ namespace CutImage
                     // KeyNotFoundException.
                     if (lsSelectRect[mFrame.FrameID].Contains(e.Location))
                     {
-                        cms.Items.Add(mFrame.FrameName);
+                        cms.Items.Add(mFrame.FrameName).Tag = mFrame.FrameID;
                     }
                 });
                 cms.Show(this, e.Location);
@@ -501,11 +506,13 @@ namespace CutImage
 
                     lsTempRect.ForEach(temp =>
                     {
-                        Pen pen1 = new Pen(Color.DarkRed, 2);
-                        // temp is a copy of the list entry, so the Offpos shift changes only what
-                        // is drawn, not lsTempRect.
-                        temp.Offset(Offpos);
-                        g.DrawRectangle(pen1, temp);
+                        using (Pen pen1 = new Pen(Color.DarkRed, 2))
+                        {
+                            // temp is a copy of the list entry, so the Offpos shift changes only
+                            // what is drawn, not lsTempRect.
+                            temp.Offset(Offpos);
+                            g.DrawRectangle(pen1, temp);
+                        }
                     });
                 }
             }
@@ -513,22 +520,25 @@ namespace CutImage
             foreach (KeyValuePair<string, Rectangle> item in lsSelectRect)
             {
                 if (item.Value.Equals(SelectRect)) continue;
-                Pen pen1 = new Pen(Color.LimeGreen, 2);
-                item.Value.Offset(Offpos);
-                pe.Graphics.DrawRectangle(pen1, item.Value);
+                Rectangle rect = item.Value;
+                rect.Offset(Offpos);
+                using (Pen pen1 = new Pen(Color.LimeGreen, 2))
+                {
+                    pe.Graphics.DrawRectangle(pen1, rect);
+                }
                 if (lsToDictionary.ContainsKey(item.Key))
                 {
-                    DrawImageNameInfo(g, item.Value, lsToDictionary[item.Key].FrameName);
+                    DrawImageNameInfo(g, rect, lsToDictionary[item.Key].FrameName);
                 }
                 if (dicObjectiveGrp.ContainsKey(item.Key))
                 {
-                    DrawImageNameInfo(g, item.Value, dicObjectiveGrp[item.Key].grpName);
+                    DrawImageNameInfo(g, rect, dicObjectiveGrp[item.Key].grpName);
                 }
                 if (dicOption.ContainsKey(item.Key))
                 {
                     if (dicOption[item.Key].isFirst.Equals(1))
                     {
-                        DrawOptionNameInfo(g, item.Value, dicObjectQuts[dicOption[item.Key].QuestionsID].QuestionsName);
+                        DrawOptionNameInfo(g, rect, dicObjectQuts[dicOption[item.Key].QuestionsID].QuestionsName);
                     }
 
                 }
@@ -931,7 +941,7 @@ namespace CutImage
 
         private void CmsSelectedItem(object sender, EventArgs e)
         {
-            selectRect(((ToolStripItemClickedEventArgs)e).ClickedItem.ToString());
+            selectRect((string)((ToolStripItemClickedEventArgs)e).ClickedItem.Tag);
         }
     }
 }

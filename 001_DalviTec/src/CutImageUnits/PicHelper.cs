@@ -38,14 +38,17 @@ namespace CutImageUnits
 
             //Sobel边缘检测
             Bitmap image2 = new SobelEdgeDetector().Apply(grayBitmap);
+            if (grayBitmap != bitmap) grayBitmap.Dispose();
 
             //调整亮度
+            Bitmap sobel = image2;
             image2 = new LevelsLinear()
             {
                 InRed = new AForge.IntRange(30, 230),
                 InGreen = new AForge.IntRange(50, 240),
                 InBlue = new AForge.IntRange(10, 210)
             }.Apply(image2);
+            sobel.Dispose();
 
             Image<Gray, byte> image3 = new Image<Gray, byte>(image2);
             
@@ -286,7 +289,8 @@ namespace CutImageUnits
             // morphology, and keeping only contours whose parent index is 0.
             Mat map = BitmapConverter.ToMat(bitmap);//Bitmap转Mat
             Mat grayMat = new Mat();
-            Cv2.CvtColor(map, grayMat, ColorConversionCodes.RGB2GRAY);
+            // BitmapConverter gives BGR, or one channel for an 8bpp scan.
+            if (map.Channels() == 1) map.CopyTo(grayMat); else Cv2.CvtColor(map, grayMat, ColorConversionCodes.BGR2GRAY);
             // The threshold is taken from the grayscale image before blurring and Canny, so it
             // reflects page brightness rather than the edge map.
             double threshValue = GetThreshAdApt(ref grayMat);
@@ -355,6 +359,8 @@ namespace CutImageUnits
 
             if (grayMat != null) grayMat.Dispose();
             if (map != null) map.Dispose();
+            elementOne.Dispose();
+            element.Dispose();
         }
         catch (Exception ex)
         {
@@ -371,7 +377,7 @@ namespace CutImageUnits
       {
         Mat map = BitmapConverter.ToMat(bitmap);//Bitmap转Mat
         Mat grayMat = new Mat();
-        Cv2.CvtColor(map, grayMat, ColorConversionCodes.RGB2GRAY);
+        if (map.Channels() == 1) map.CopyTo(grayMat); else Cv2.CvtColor(map, grayMat, ColorConversionCodes.BGR2GRAY);
         double threshValue = GetThreshAdApt(ref grayMat);
         Cv2.Blur(grayMat, grayMat, new OpenCvSharp.Size(3, 3));
         Cv2.Canny(grayMat, grayMat, 10, 20, 3);
@@ -405,19 +411,23 @@ namespace CutImageUnits
             }
           }
             // Collects every contour except those spanning the full image width or height. These
-            // are all merged into one extra box below.
+            // are all merged into one extra box below, added after the boxes have been reduced so
+            // that it does not swallow them.
             if (rect.Width != map.Width && rect.Height != map.Height)
             {
                 listRect2.Add(rect);
             }
           
         }
-        //理科数学最后一列frame
-        Rectangle recNew = MergeRect(listRect2);
-        listRect.Add(recNew);
         for (int i = 0; i < listRect.Count; i++)
         {
           rects = IsMaxRect(listRect[i], rects);
+        }
+        //理科数学最后一列frame
+        if (listRect2.Count > 0)
+        {
+          Rectangle recNew = MergeRect(listRect2);
+          rects.Add(recNew);
         }
 
         rects = rects.Distinct().ToList();
@@ -443,6 +453,8 @@ namespace CutImageUnits
 
         if (grayMat != null) grayMat.Dispose();
         if (map != null) map.Dispose();
+        elementOne.Dispose();
+        element.Dispose();
       }
       catch (Exception ex)
       {

@@ -21,6 +21,8 @@ namespace DalviTec
     /// </summary>
     public class HttpClientJson
     {
+        // One client per thread, so concurrent calls do not share its headers or base address.
+        [ThreadStatic]
         private static HttpClient _httpClient;
 
         //WebMVC api接口

@@ -21,7 +21,7 @@ namespace DalviTec
 
             int sW = 0, sH = 0;
             System.Drawing.Size tem_size = new System.Drawing.Size(oSourceImage.Width, oSourceImage.Height);
-            if (tem_size.Width > dHeight || tem_size.Width > dWidth)
+            if (tem_size.Height > dHeight || tem_size.Width > dWidth)
             {
                 // Aspect ratios are compared by cross-multiplying, with no division. For 4000x2000
                 // into 200x150: 600000 > 400000, so the result is 200x100, placed 25 px down.

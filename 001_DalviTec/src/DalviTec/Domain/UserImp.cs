@@ -43,7 +43,10 @@ namespace DalviTec.Domain
                 {
                     // On success the raw token JSON is returned unchanged; callers tell success
                     // from failure by parsing the text.
-                    return response.Content.ReadAsStringAsync().Result;
+                    string token = response.Content.ReadAsStringAsync().Result;
+                    _httpClient.Dispose();
+                    response.Dispose();
+                    return token;
                 }
                 else
                 {
@@ -82,9 +85,7 @@ namespace DalviTec.Domain
             }
             catch (Exception e)
             {
-                // If the exception has no inner exception this line itself throws a
-                // NullReferenceException.
-                return e.InnerException.ToString();
+                return (e.InnerException ?? e).ToString();
             }
         }
 
@@ -96,7 +97,7 @@ namespace DalviTec.Domain
             }
             catch (Exception e)
             {
-                return e.InnerException.ToString();
+                return (e.InnerException ?? e).ToString();
             }
         }
     }

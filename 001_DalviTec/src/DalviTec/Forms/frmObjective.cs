@@ -312,25 +312,32 @@ namespace DalviTec.Forms
                         {
                             lsDelId.Add(model.QuestionsID);
                         });
-                        // The server deletes the questions first. Local lists are only changed
-                        // when RetCode is 0, and the layout is then saved so both sides match.
-                        retMsg retMsga = TxtToJson.GetModel<retMsg>(HttpClientJson.SendByHttpClienttoApi("api/tpl/BatchDeleteObjectiveQuestions", lsDelId));
-                        if (retMsga.RetCode.Equals(0))
+                        try
                         {
-                            // This must run before lsOption is filtered below, because it finds
-                            // the option IDs by group.
-                            foreach (var model in drawRectangle1.lsOption.FindAll(n => n.grpID.Equals(drawRectangle1.strGUID)))
+                            // The server deletes the questions first. Local lists are only changed
+                            // when RetCode is 0, and the layout is then saved so both sides match.
+                            retMsg retMsga = TxtToJson.GetModel<retMsg>(HttpClientJson.SendByHttpClienttoApi("api/tpl/BatchDeleteObjectiveQuestions", lsDelId));
+                            if (retMsga.RetCode.Equals(0))
                             {
-                                drawRectangle1.lsSelectRect.Remove(model.OptionID);
-                            }
-                            drawRectangle1.lsObjectQuts.RemoveAll(n => n.grpID.Equals(drawRectangle1.strGUID));
-                            drawRectangle1.lsCols.RemoveAll(n => n.grpID.Equals(drawRectangle1.strGUID));
-                            drawRectangle1.lsOption.RemoveAll(n => n.grpID.Equals(drawRectangle1.strGUID));
+                                // This must run before lsOption is filtered below, because it finds
+                                // the option IDs by group.
+                                foreach (var model in drawRectangle1.lsOption.FindAll(n => n.grpID.Equals(drawRectangle1.strGUID)))
+                                {
+                                    drawRectangle1.lsSelectRect.Remove(model.OptionID);
+                                }
+                                drawRectangle1.lsObjectQuts.RemoveAll(n => n.grpID.Equals(drawRectangle1.strGUID));
+                                drawRectangle1.lsCols.RemoveAll(n => n.grpID.Equals(drawRectangle1.strGUID));
+                                drawRectangle1.lsOption.RemoveAll(n => n.grpID.Equals(drawRectangle1.strGUID));
 
-                            drawRectangle1.lsObjectiveGrp.RemoveAll(n => n.grpID.Equals(drawRectangle1.strGUID));
-                            drawRectangle1.delete();
-                            drawRectangle1.RefreshRect();
-                            saveFrameSetting();
+                                drawRectangle1.lsObjectiveGrp.RemoveAll(n => n.grpID.Equals(drawRectangle1.strGUID));
+                                drawRectangle1.delete();
+                                drawRectangle1.RefreshRect();
+                                saveFrameSetting();
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
                         }
                     }
                     else

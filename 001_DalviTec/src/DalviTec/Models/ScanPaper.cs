@@ -306,11 +306,9 @@ namespace DalviTec.Models
             try
             {
                 retMsg result = TxtToJson.GetModel<retMsg>(HttpClientJson.SendByHttpClienttoApi($"api/tpl/GetTempleByExamCourseId?examCourseId={ExamCourseId}"));
-                // The template body is parsed before RetCode is checked, so a failed call can
-                // throw here while parsing and never reach the "API错误" branch below.
-                tbTplInfo tplInfo = TxtToJson.GetModel<tbTplInfo>(result.Result.ToString());
                 if (result.RetCode == 0)
                 {
+                    tbTplInfo tplInfo = TxtToJson.GetModel<tbTplInfo>(result.Result.ToString());
                     //下载模板图片
                     InitTmplImg(tplInfo);
                     //添加框
@@ -552,15 +550,16 @@ namespace DalviTec.Models
                        if (!string.IsNullOrEmpty(mScanPageItem.PaperId) && mScanPageItem.PaperId.Equals(name))//如果是相同的试卷，则加在相同的tabs中
                        {
                            // FileShare.ReadWrite allows opening an image another writer still has
-                           // open. The Bitmap is created from the stream and then the stream is
-                           // closed.
-                           System.IO.FileStream fs = new System.IO.FileStream(mScanPageItem.ImageName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
-
-                           // The scanned page's PageNo must match a template page, or the lookup
-                           // throws. Any such error is logged and shown instead of being rethrown.
-                           LsPictureBox[mScanPageItem.PageNo.ToString()].Image = new Bitmap(fs);
-                           fs.Close();
-                           fs.Dispose();
+                           // open. The picture box gets a copy of the page, so the stream can be
+                           // closed, and the image it showed before is released.
+                           using (System.IO.FileStream fs = new System.IO.FileStream(mScanPageItem.ImageName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                           using (Bitmap bmp = new Bitmap(fs))
+                           {
+                               // The scanned page's PageNo must match a template page, or the lookup
+                               // throws. Any such error is logged and shown instead of being rethrown.
+                               LsPictureBox[mScanPageItem.PageNo.ToString()].Image?.Dispose();
+                               LsPictureBox[mScanPageItem.PageNo.ToString()].Image = new Bitmap(bmp);
+                           }
                        }
                    });
 
@@ -574,9 +573,8 @@ namespace DalviTec.Models
         }
         public void FindAndSelectedDgvRecOmrRow(string paperID)
         {
-            int index = 0;
-            // The loop keeps the last match. If nothing matches, index stays 0 and the first row
-            // is selected. An empty grid throws here.
+            int index = -1;
+            // The loop keeps the last match. If nothing matches, no row is selected.
             for (int i = 0; i < _dgvOmrList.Rows.Count; i++)
             {
 
@@ -587,7 +585,10 @@ namespace DalviTec.Models
                     index = i;
                 }
             }
-            _dgvOmrList.Rows[index].Selected = true;
+            if (index >= 0)
+            {
+                _dgvOmrList.Rows[index].Selected = true;
+            }
         }
 
         public void AddDgvRecResult(string testNo, List<OmrResultEntity> paperOmr, string paperID)
@@ -613,10 +614,9 @@ namespace DalviTec.Models
 
                 foreach (DataGridViewCell cell in _dgvOmrList.Rows[i].Cells)
                 {
-                    // This throws if any cell is null, for example when paperOmr has fewer entries
-                    // than there are question columns. That exception is logged and the row stays
-                    // without colour, and the paper is not recorded as shown.
-                    if (cell.Value.ToString() == "#")
+                    // A cell left empty, for example when paperOmr has fewer entries than there are
+                    // question columns, is coloured as recognised.
+                    if (Convert.ToString(cell.Value) == "#")
                     {
                         cell.Style.BackColor = Color.Pink;
                         cell.Style.ForeColor = Color.Red;
@@ -657,8 +657,11 @@ namespace DalviTec.Models
             // Each OmrResultEntity counts as one mark to recognize, and a mark whose Omr is "#" or
             // empty counts as failed. Example: 3 papers of 20 marks with 6 failures give (60 - 6)
             // / 60.0 * 100 = 90.0. The * 1.0d forces floating-point division. With no results at
-            // all, ObjRec is 0, the division is 0.0 / 0.0 and the rate is NaN, not zero.
-            recRate = (ObjRec - errRec) / (ObjRec * 1.0d) * 100.0d;//正确识别率
+            // all, ObjRec is 0 and the rate stays 0.
+            if (ObjRec > 0)
+            {
+                recRate = (ObjRec - errRec) / (ObjRec * 1.0d) * 100.0d;//正确识别率
+            }
             OmrRecRate = recRate;
 
             return recRate;

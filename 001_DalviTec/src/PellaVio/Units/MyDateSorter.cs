@@ -48,8 +48,8 @@ namespace PellaVio.Units
             return 0;
           }
  
-          int thisMarker = 0, thisNumericChunk = 0;
-          int thatMarker = 0, thatNumericChunk = 0;
+          int thisMarker = 0, thatMarker = 0;
+          long thisNumericChunk = 0, thatNumericChunk = 0;
  
           while ((thisMarker < s1.Length) || (thatMarker < s2.Length))
           {
@@ -97,8 +97,8 @@ namespace PellaVio.Units
             // If both chunks contain numeric characters, sort them numerically 
             if (char.IsDigit(thisChunk[0]) && char.IsDigit(thatChunk[0]))
             {
-              thisNumericChunk = Convert.ToInt32(thisChunk.ToString());
-              thatNumericChunk = Convert.ToInt32(thatChunk.ToString());
+              thisNumericChunk = Convert.ToInt64(thisChunk.ToString());
+              thatNumericChunk = Convert.ToInt64(thatChunk.ToString());
  
               if (thisNumericChunk < thatNumericChunk)
               {
