@@ -63,10 +63,14 @@ namespace DalviTec.Tests
                 List<Form> old = Application.OpenForms.Cast<Form>().ToList();
                 frm.Show();
                 // The loading notice closes.
-                Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return !Application.OpenForms.Cast<Form>().Except(old).Any(f => f.GetType().Name == "WaitForm"); }, 5000));
+                WaitNoticeCloses(old);
                 return frm;
             }
         }
+
+        // Waits until no wait notice but those in old is open.
+        static void WaitNoticeCloses(IEnumerable<Form> old = null) =>
+            Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return !Application.OpenForms.Cast<Form>().Except(old ?? new Form[0]).Any(f => f.GetType().Name == "WaitForm"); }, 5000));
 
         static DrawRectangle Dr(frmObjective frm) => Ui.Field<DrawRectangle>(frm, "drawRectangle1");
 
@@ -181,7 +185,7 @@ namespace DalviTec.Tests
             Assert.Empty(dr.lsSelectRect);
             Assert.Empty(L<tbOption>(Setting().lsOption));
             // No wait notice is left open.
-            Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return !Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "WaitForm"); }, 5000));
+            WaitNoticeCloses();
         }
 
         [Fact]
@@ -264,7 +268,7 @@ namespace DalviTec.Tests
             Assert.False(frm.Visible);
             Assert.Equal(before[dr.lsObjectiveGrp[0].grpID].X + 1, L<tbObjectiveGrp>(Setting().lsObjectiveGrp)[0].X);
             // No wait notice is left open.
-            Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return !Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "WaitForm"); }, 5000));
+            WaitNoticeCloses();
         }
     }
 }
