@@ -3,7 +3,7 @@
 # loopback port and the local RabbitMQ broker; ends with "N passed, N failed".
 set -u
 cd "$(dirname "$0")/.."
-for p in stubs/ApiServer tests/DalviTec.Tests tests/Fenvalin.RabbitMQ.Tests 002_FenvalinRabbitMQ/example/Example.csproj; do
+for p in stubs/ApiServer tests/DalviTec.Tests tests/Fenvalin.RabbitMQ.Tests Fenvalin.RabbitMQ/example/Example.csproj; do
     dotnet build "$p" -nologo -v q || exit 1
 done
 sh scripts/setup-rabbitmq.sh || exit 1
