@@ -186,8 +186,7 @@ namespace CutImage
             {
                 // A new dictionary is built on each read, and ToDictionary throws if two frames
                 // share an ID; the same holds for the four lookups below.
-                Dictionary<string, tbFrame> lsTpl = lsFrame.ToDictionary(key => key.FrameID, value => value);
-                return lsTpl;
+                return lsFrame.ToDictionary(key => key.FrameID, value => value);
             }
         }
 
@@ -195,8 +194,7 @@ namespace CutImage
         {
             get
             {
-                Dictionary<string, tbObjectiveGrp> dic = lsObjectiveGrp.ToDictionary(key => key.grpID, value => value);
-                return dic;
+                return lsObjectiveGrp.ToDictionary(key => key.grpID, value => value);
             }
         }
 
@@ -204,8 +202,7 @@ namespace CutImage
         {
             get
             {
-                Dictionary<string, tbObjectQuts> dic = lsObjectQuts.ToDictionary(key => key.QuestionsID, value => value);
-                return dic;
+                return lsObjectQuts.ToDictionary(key => key.QuestionsID, value => value);
             }
         }
 
@@ -213,8 +210,7 @@ namespace CutImage
         {
             get
             {
-                Dictionary<string, tbCols> dic = lsCols.ToDictionary(key => key.colID, value => value);
-                return dic;
+                return lsCols.ToDictionary(key => key.colID, value => value);
             }
         }
 
@@ -222,8 +218,7 @@ namespace CutImage
         {
             get
             {
-                Dictionary<string, tbOption> dic = lsOption.ToDictionary(key => key.OptionID, value => value);
-                return dic;
+                return lsOption.ToDictionary(key => key.OptionID, value => value);
             }
         }
 
@@ -1287,7 +1282,7 @@ namespace CutImage
             if (_mouseDown)
             {
 
-                // Presses within two pixels of the edge are ignored, so a drag that reaches the
+                // Moves within two pixels of the edge are ignored, so a drag that reaches the
                 // border stops updating.
                 if (isDraw)
                 {

@@ -166,15 +166,14 @@ namespace CutImageUnits
     /// <summary>
     /// Sorts the boxes by X (or Y) and groups coordinates that lie close together, returning the
     /// floor of each group's average. A box joins the current group when its coordinate is at most
-    /// size plus 10 beyond the previous box's coordinate. Example with width 30: X values 100, 125,
-    /// 200 give 100 and 125 in one group (125 ≤ 100 − 10 + 30), so the result is 112 and 200.
+    /// size minus 10 beyond the previous box's coordinate. Example with width 30: X values 100, 115,
+    /// 200 give 100 and 115 in one group (115 − 100 ≤ 30 − 10), so the result is 107 and 200.
     /// </summary>
     private static List<int> GetMinValue(List<Rectangle> rects, Size size, bool IsX)
     {
         List<int> lst = new List<int>();
         List<int> lstY2 = new List<int>();
-        // Starting at -100 means the first box starts a group only when its coordinate is more
-        // than size − 100 pixels.
+        // Starting at -100 only seeds the comparison: the first box always opens the first group.
         int BaseXOrY = -100;
         if (IsX)
         {
@@ -194,7 +193,7 @@ namespace CutImageUnits
                     }
                     lstY2.Add(item.X);
                 }
-                // The 10-pixel slack widens the join distance to size plus 10.
+                // The 10 pixels narrow the join distance to size minus 10.
                 BaseXOrY = item.X - 10;
             }
             if (lstY2.Count > 0)
@@ -300,7 +299,7 @@ namespace CutImageUnits
             Cv2.Threshold(grayMat, grayMat, threshValue, 255, ThresholdTypes.BinaryInv);
             // Opening repeated 4 times, followed by an opening with a 1x7 vertical kernel, removes
             // thin specks and short lines before contours are found.
-            Mat elementOne = Cv2.GetStructuringElement(MorphShapes.Rect, new OpenCvSharp.Size(3, (double)1.6), new OpenCvSharp.Point(-1, -1));
+            Mat elementOne = Cv2.GetStructuringElement(MorphShapes.Rect, new OpenCvSharp.Size(3, 1.6), new OpenCvSharp.Point(-1, -1));
             Cv2.MorphologyEx(grayMat, grayMat, MorphTypes.Open, elementOne, iterations: 4);//矩形核 
 
             Mat element = Cv2.GetStructuringElement(MorphShapes.Rect, new OpenCvSharp.Size(1, 7), new OpenCvSharp.Point(-1, -1));
@@ -382,7 +381,7 @@ namespace CutImageUnits
         Cv2.Blur(grayMat, grayMat, new OpenCvSharp.Size(3, 3));
         Cv2.Canny(grayMat, grayMat, 10, 20, 3);
         Cv2.Threshold(grayMat, grayMat, threshValue, 255, ThresholdTypes.BinaryInv);
-        Mat elementOne = Cv2.GetStructuringElement(MorphShapes.Rect, new OpenCvSharp.Size(3, (double)1.6), new OpenCvSharp.Point(-1, -1));
+        Mat elementOne = Cv2.GetStructuringElement(MorphShapes.Rect, new OpenCvSharp.Size(3, 1.6), new OpenCvSharp.Point(-1, -1));
         Cv2.MorphologyEx(grayMat, grayMat, MorphTypes.Open, elementOne, iterations: 4);//矩形核 
 
         Mat element = Cv2.GetStructuringElement(MorphShapes.Rect, new OpenCvSharp.Size(1, 7), new OpenCvSharp.Point(-1, -1));

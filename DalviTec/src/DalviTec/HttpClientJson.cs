@@ -57,8 +57,7 @@ namespace DalviTec
                 // path.
                 if (response.StatusCode.Equals(HttpStatusCode.OK))
                 {
-                    var resStr = response.Content.ReadAsStringAsync().Result;
-                    return resStr;
+                    return response.Content.ReadAsStringAsync().Result;
                 }
                 else
                 {
@@ -98,8 +97,7 @@ namespace DalviTec
                 stopwatch.Stop();
                 if (response.StatusCode.Equals(HttpStatusCode.OK))
                 {
-                    var resStr = response.Content.ReadAsStringAsync().Result;
-                    return resStr;
+                    return response.Content.ReadAsStringAsync().Result;
                 }
                 else
                 {
@@ -135,8 +133,7 @@ namespace DalviTec
                 HttpResponseMessage response = _httpClient.PostAsync(apiName, content).Result;
                 if (response.StatusCode.Equals(HttpStatusCode.OK))
                 {
-                    var resStr = response.Content.ReadAsStringAsync().Result;
-                    return resStr;
+                    return response.Content.ReadAsStringAsync().Result;
                 }
                 else
                 {

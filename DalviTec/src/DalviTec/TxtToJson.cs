@@ -14,8 +14,7 @@ namespace DalviTec
         {
             try
             {
-                string jsonstr = JsonConvert.SerializeObject(obj, Formatting.Indented);
-                return jsonstr;
+                return JsonConvert.SerializeObject(obj, Formatting.Indented);
             }
             catch (System.IO.IOException ex)
             {
@@ -42,8 +41,7 @@ namespace DalviTec
         {
             try
             {
-                string jsonstr = JsonConvert.SerializeObject(obj, Formatting.Indented);
-                return jsonstr;
+                return JsonConvert.SerializeObject(obj, Formatting.Indented);
             }
             catch (System.IO.IOException ex)
             {

@@ -70,9 +70,8 @@ namespace DalviTec.Forms
 
         private string addObjectiveGrp(string grpId, Rectangle rect)
         {
-            string grpID = grpId;
             tbObjectiveGrp model = new tbObjectiveGrp();
-            model.grpID = grpID;
+            model.grpID = grpId;
             // The name follows the highest serial plus one, so numbers freed by deleted groups are
             // not reused. With groups 1 and 3 left, the next one is "组4".
             model.grpName = drawRectangle1.lsObjectiveGrp.Count > 0 ? "组" + (drawRectangle1.lsObjectiveGrp.Max(n => n.SerialNo) + 1).ToString() : "组1";
@@ -85,7 +84,7 @@ namespace DalviTec.Forms
             model.Height = rect.Height;
             model.OptionCount = 0;
             drawRectangle1.lsObjectiveGrp.Add(model);
-            return grpID;
+            return grpId;
         }
 
         private string addObjectQuts(string grpID, string QuestionsID, List<int> lsY, int No, int IsVertical)
@@ -536,11 +535,9 @@ namespace DalviTec.Forms
                 drawRectangle1.RefreshRect();
             }
 
-            // Keys values combine by bitwise OR, so these four combinations equal Control plus Up,
-            // Down, Left and Right respectively.
-            if ((e.KeyData.Equals(Keys.Space | Keys.Control | Keys.MButton | Keys.RButton)) || (e.KeyData.Equals(Keys.Space | Keys.Control | Keys.Back))
-                || (e.KeyData.Equals(Keys.Space | Keys.Control | Keys.MButton | Keys.LButton))
-                || (e.KeyData.Equals(Keys.Space | Keys.Control | Keys.MButton | Keys.RButton | Keys.LButton)))
+            if ((e.KeyData.Equals(Keys.Control | Keys.Up)) || (e.KeyData.Equals(Keys.Control | Keys.Down))
+                || (e.KeyData.Equals(Keys.Control | Keys.Left))
+                || (e.KeyData.Equals(Keys.Control | Keys.Right)))
             {
                 drawRectangle1.MoveRegion(e.KeyCode);
             }
